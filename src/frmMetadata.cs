@@ -33,7 +33,7 @@ namespace MP3JoinerExpert
 		private CheckBox chkAlbumArt;
 		#endregion
 
-		public static DataTable dtMetadata = new DataTable("metadata");
+		public static DataTable dtMetadata = null;
 		public DataTable dt = null;
 		public string[] str_tagnames = null;
 		public string[] str_tagdesc = null;
@@ -329,6 +329,7 @@ namespace MP3JoinerExpert
 				Directory.CreateDirectory(Path.GetDirectoryName(strGenrePath));
 			}
 			File.Copy(Application.StartupPath + "\\" + "Genres.txt", strGenrePath, true);
+			this.FillGenres();
 		}
 
 		/// <summary>
@@ -366,6 +367,7 @@ namespace MP3JoinerExpert
 				{
 					sw.Write(frmTextBox.txtBox.Text);
 				}
+				this.FillGenres();
 			}
 		}
 
@@ -650,6 +652,7 @@ namespace MP3JoinerExpert
 			this.chkID3v2.Checked = Properties.Settings.Default.MetadataID3v2;
 			this.chkID3v2_3.Checked = Properties.Settings.Default.MetadataID3v2_3;
 			this.chkAlbumArt.Checked = Properties.Settings.Default.KeepAlbumArt;
+			this.grpAlbumArt.Enabled = this.chkAlbumArt.Checked;
 
 			this.cmbImageFile.Items.Add(TranslateHelper.Translate("Same as Input File"));
 			this.cmbImageFile.Items.Add(TranslateHelper.Translate("<Custom Image File>"));
