@@ -145,7 +145,9 @@ namespace TagEditor.Tests
 		[Fact]
 		public void Start_OpensTheDialogFromTheSettings_AndSavesThemOnOK()
 		{
-			Prepare("");
+			// A first start: every setting at its default.
+			Settings.Default.Reset();
+			frmMetadata.dtMetadata = StartRows;
 			Dictionary<string, string> seen = new Dictionary<string, string>();
 			OnModal("frmMetadata", f =>
 			{
@@ -162,7 +164,7 @@ namespace TagEditor.Tests
 
 			Assert.Equal("Add,Remove,Clear,Edit Genres,Reset Genres", seen["toolbar"]);
 			Assert.Equal("6", seen["rows"]);
-			Assert.Equal("ID3v2=True,ID3v2.3=False,Album Art=True", seen["checks"]);
+			Assert.Equal("ID3v2=True,ID3v2.3=True,Album Art=True", seen["checks"]);
 			Assert.Equal("OK,Cancel", seen["buttons"]);
 			Assert.Equal("True", seen["placed"]);
 
@@ -170,6 +172,8 @@ namespace TagEditor.Tests
 			Assert.Equal(Tone, Settings.Default.AlbumAudioFile);
 			Assert.False(Settings.Default.MetadataID3v2);
 			Assert.False(Settings.Default.CopyMetadataFromAudio);
+			Assert.Equal(FFMpegAlbumArtHelper.SameAsInputFile, Settings.Default.AlbumArtImageFile);
+			Assert.False(Get<CheckBox>(Show(new frmMetadata()), "chkID3v2").Checked);
 		}
 
 		[Fact]
