@@ -268,9 +268,9 @@ namespace MP3JoinerExpert
 			if (this.chkAlbumArt.Checked)
 			{
 				// Index 0 is "Same as Input File" and index 1 is the "<Custom Image File>"
-				// placeholder. Only indexes 2 and up hold real paths, so only those are checked on
-				// disk.
-				if ((this.cmbImageFile.SelectedIndex > 1) && !File.Exists(this.cmbImageFile.SelectedItem.ToString()))
+				// placeholder. Index 1 and up are checked on disk, so the placeholder, which names
+				// no file, asks for a real image.
+				if ((this.cmbImageFile.SelectedIndex > 0) && !File.Exists(this.cmbImageFile.SelectedItem.ToString()))
 				{
 					Module.ShowMessage("Please specify a valid Album Art Image !");
 					return;
@@ -299,9 +299,9 @@ namespace MP3JoinerExpert
 			// these rows instead of reading the audio file again.
 			dtMetadata = this.dt;
 
-			// With album art unchecked, the setting falls back to SameAsInputFile. With index 0
-			// selected, the stored value is left as it was.
-			if (!this.chkAlbumArt.Checked)
+			// With album art unchecked, or with index 0 selected, the setting falls back to
+			// SameAsInputFile.
+			if (!this.chkAlbumArt.Checked || this.cmbImageFile.SelectedIndex == 0)
 			{
 				Properties.Settings.Default.AlbumArtImageFile = FFMpegAlbumArtHelper.SameAsInputFile;
 			}
@@ -369,6 +369,7 @@ namespace MP3JoinerExpert
 				}
 				this.FillGenres();
 			}
+			frmTextBox.Dispose();
 		}
 
 		private void dgMetadata_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
@@ -577,7 +578,7 @@ namespace MP3JoinerExpert
 						if (!cmb.Items.Contains(strTag))
 						{
 							cmb.Items.Add(strTag);
-							this.lstGenres.Add(strTag);
+							if (!this.lstGenres.Contains(strTag)) this.lstGenres.Add(strTag);
 						}
 						cmb.Value = strTag;
 					}
@@ -699,15 +700,20 @@ namespace MP3JoinerExpert
 
 		/// <summary>
 		/// Updates the album art preview. Index 0 shows the image taken from the input audio file,
-		/// the placeholder shows nothing, and any other entry is loaded from its path.
+		/// the placeholder or a path not on disk shows nothing, and any other entry is loaded from its
+		/// path.
 		/// </summary>
 		private void cmbImageFile_SelectedIndexChanged(object sender, EventArgs e)
 		{
+			// The replaced preview is disposed at the end, which releases its file.
+			Image imgOld = this.picAlbumArt.Image;
+
 			if (this.cmbImageFile.SelectedIndex == 0)
 			{
 				// The extracted image path is cached in settings, so the input file is read only
-				// once. None is stored when the file has no art, so extraction is not retried.
-				if (string.IsNullOrEmpty(Properties.Settings.Default.SameAsInputAlbumArtImageFile))
+				// once, or again when the cached image is gone. None is stored when the file has no
+				// art, so extraction is not retried.
+				if (string.IsNullOrEmpty(Properties.Settings.Default.SameAsInputAlbumArtImageFile) || (Properties.Settings.Default.SameAsInputAlbumArtImageFile != FFMpegAlbumArtHelper.None && !File.Exists(Properties.Settings.Default.SameAsInputAlbumArtImageFile)))
 				{
 					FFMpegAlbumArtHelper ffh = new FFMpegAlbumArtHelper();
 					string strImageFile = ffh.GetAlbumArtImage(Properties.Settings.Default.AlbumAudioFile);
@@ -728,7 +734,7 @@ namespace MP3JoinerExpert
 			}
 			else
 			{
-				if (this.cmbImageFile.Text == TranslateHelper.Translate("<Custom Image File>"))
+				if (this.cmbImageFile.Text == TranslateHelper.Translate("<Custom Image File>") || !File.Exists(this.cmbImageFile.Items[this.cmbImageFile.SelectedIndex].ToString()))
 				{
 					this.picAlbumArt.Image = null;
 				}
@@ -737,6 +743,7 @@ namespace MP3JoinerExpert
 					this.picAlbumArt.Image = Image.FromFile(this.cmbImageFile.Items[this.cmbImageFile.SelectedIndex].ToString());
 				}
 			}
+			if (imgOld != null && imgOld != this.picAlbumArt.Image) imgOld.Dispose();
 		}
 
 		private void chkAlbumArt_CheckedChanged(object sender, EventArgs e)

@@ -336,6 +336,12 @@ namespace TagEditor.Tests
 			Assert.Equal(48, pic.Image.Width);
 			Assert.Equal(cached, Settings.Default.SameAsInputAlbumArtImageFile);
 
+			// A cached picture that is gone is read from the audio file again.
+			f.cmbImageFile.SelectedIndex = 1;
+			File.Delete(cached);
+			f.cmbImageFile.SelectedIndex = 0;
+			Assert.Equal(48, pic.Image.Width);
+
 			chk.Checked = false;
 			Assert.False(grp.Enabled);
 		}
@@ -373,33 +379,45 @@ namespace TagEditor.Tests
 			Assert.Equal("album=Best Of", rows[6]);
 
 			Settings.Default.AlbumAudioFile = Plain;
-			DataGridView again = Get<DataGridView>(Show(new frmMetadata()), "dgMetadata");
+			frmMetadata second = Show(new frmMetadata());
+			DataGridView again = Get<DataGridView>(second, "dgMetadata");
 			Assert.Equal(rows, again.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value + "=" + r.Cells[1].Value));
+
+			// Going back from the stored image to the input file's picture is stored too.
+			Assert.Equal(Art, second.cmbImageFile.SelectedItem);
+			second.cmbImageFile.SelectedIndex = 0;
+			Click(second, "btnOK");
+			Assert.Equal(FFMpegAlbumArtHelper.SameAsInputFile, Settings.Default.AlbumArtImageFile);
 		}
 
 		[Fact]
-		public void OK_WithAnImagePathNotOnDisk_ShowsTheMessageAndStoresNothing()
+		public void OK_WithAStoredImagePathNotOnDisk_OrThePlaceholder_ShowsTheMessageAndStoresNothing()
 		{
-			frmMetadata f = Open(Tone);
+			Prepare(Tone);
 			string gone = Path.Combine(Dir, "gone.png");
-			File.Copy(Art, gone, true);
-			f.cmbImageFile.Items.Add(gone);
-			f.cmbImageFile.SelectedIndex = 2;
-			File.Delete(gone);
-			string message = null;
+			Settings.Default.AlbumArtImageFile = gone;
+			frmMetadata f = Show(new frmMetadata());
+			Assert.Equal(gone, f.cmbImageFile.SelectedItem);
+			Assert.Null(Get<PictureBox>(f, "picAlbumArt").Image);
 
-			OnModal("MessageBoxForm", m =>
+			foreach (int index in new[] { 2, 1 })
 			{
-				message = Get<string>(m, "msgbox_text");
-				m.Close();
-			});
-			Click(f, "btnOK");
+				f.cmbImageFile.SelectedIndex = index;
+				string message = null;
 
-			Assert.Equal("Please specify a valid Album Art Image !", message);
-			Assert.Equal(DialogResult.None, f.DialogResult);
-			Assert.Same(StartRows, frmMetadata.dtMetadata);
-			Assert.True(Settings.Default.CopyMetadataFromAudio);
-			Assert.Equal(FFMpegAlbumArtHelper.SameAsInputFile, Settings.Default.AlbumArtImageFile);
+				OnModal("MessageBoxForm", m =>
+				{
+					message = Get<string>(m, "msgbox_text");
+					m.Close();
+				});
+				Click(f, "btnOK");
+
+				Assert.Equal("Please specify a valid Album Art Image !", message);
+				Assert.Equal(DialogResult.None, f.DialogResult);
+				Assert.Same(StartRows, frmMetadata.dtMetadata);
+				Assert.True(Settings.Default.CopyMetadataFromAudio);
+				Assert.Equal(gone, Settings.Default.AlbumArtImageFile);
+			}
 		}
 
 		[Fact]
