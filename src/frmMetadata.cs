@@ -305,7 +305,7 @@ namespace MP3JoinerExpert
 			{
 				Properties.Settings.Default.AlbumArtImageFile = FFMpegAlbumArtHelper.SameAsInputFile;
 			}
-			else if (this.cmbImageFile.SelectedIndex != 0)
+			else
 			{ 
 				Properties.Settings.Default.AlbumArtImageFile = this.cmbImageFile.SelectedItem.ToString();
 			}
