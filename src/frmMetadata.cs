@@ -382,7 +382,7 @@ namespace MP3JoinerExpert
 
 				ComboBox cb = e.Control as ComboBox;
 				cb.BackColor = Color.White;
-				(e.Control as ComboBox).DropDownStyle = ComboBoxStyle.DropDown;
+				cb.DropDownStyle = ComboBoxStyle.DropDown;
 
 				// The value editor is refilled with the current genre list, so genres added
 				// earlier in this session are offered too.
@@ -422,7 +422,7 @@ namespace MP3JoinerExpert
 				// The current text is read before Items.Clear, because clearing can reset the
 				// control's text.
 				string strTag = cb.Text;
-				(e.Control as ComboBox).DropDownStyle = ComboBoxStyle.DropDown;
+				cb.DropDownStyle = ComboBoxStyle.DropDown;
 
 				cb.Items.Clear();
 				for (int i = 0; i < this.lstTagNames.Count; i++)
@@ -480,8 +480,7 @@ namespace MP3JoinerExpert
 				{
 					cb.SelectedIndex = idx;
 				}
-				int idx2 = dgvCmb.Items.IndexOf(strTag);
-				if (idx2 < 0)
+				if (dgvCmb.Items.IndexOf(strTag) < 0)
 				{
 					dgvCmb.Items.Add(strTag);
 				}
@@ -528,8 +527,7 @@ namespace MP3JoinerExpert
 				{
 					cb.SelectedIndex = idx;
 				}
-				int idx2 = dgvCmb.Items.IndexOf(strTag);
-				if (idx2 < 0)
+				if (dgvCmb.Items.IndexOf(strTag) < 0)
 				{
 					dgvCmb.Items.Add(strTag);
 				}
@@ -720,7 +718,7 @@ namespace MP3JoinerExpert
 					Properties.Settings.Default.SameAsInputAlbumArtImageFile = strImageFile;
 					if (strImageFile != null)
 					{
-						this.picAlbumArt.Image = System.Drawing.Image.FromFile(strImageFile);
+						this.picAlbumArt.Image = Image.FromFile(strImageFile);
 					}
 					else
 					{
@@ -729,7 +727,7 @@ namespace MP3JoinerExpert
 				}
 				else if (Properties.Settings.Default.SameAsInputAlbumArtImageFile != FFMpegAlbumArtHelper.None)
 				{
-					this.picAlbumArt.Image = System.Drawing.Image.FromFile(Properties.Settings.Default.SameAsInputAlbumArtImageFile);
+					this.picAlbumArt.Image = Image.FromFile(Properties.Settings.Default.SameAsInputAlbumArtImageFile);
 				}
 			}
 			else
@@ -738,7 +736,7 @@ namespace MP3JoinerExpert
 				{
 					this.picAlbumArt.Image = null;
 				}
-				else if (this.cmbImageFile.Text != TranslateHelper.Translate("<Custom Image File>"))
+				else
 				{
 					this.picAlbumArt.Image = Image.FromFile(this.cmbImageFile.Items[this.cmbImageFile.SelectedIndex].ToString());
 				}
