@@ -462,43 +462,37 @@ namespace MP3JoinerExpert
 		/// </summary>
 		private void cmb_Validated_TagValue(object sender, EventArgs e)
 		{
-			try
+			ComboBox cb = (ComboBox)sender;
+			cb.Validated -= new EventHandler(this.cmb_Validated_TagValue);
+
+			DataGridViewComboBoxCell dgvCmb = (DataGridViewComboBoxCell)dgMetadata.CurrentCell;
+			string strTag = cb.Text;
+
+			int idx = cb.Items.IndexOf(strTag);
+			if (idx < 0)
 			{
-				ComboBox cb = (ComboBox)sender;
-				cb.Validated -= new EventHandler(this.cmb_Validated_TagValue);
-
-				DataGridViewComboBoxCell dgvCmb = (DataGridViewComboBoxCell)dgMetadata.CurrentCell;
-				string strTag = cb.Text;
-
-				int idx = cb.Items.IndexOf(strTag);
-				if (idx < 0)
-				{
-					cb.Items.Add(strTag);
-					cb.SelectedIndex = cb.Items.Count - 1;
-				}
-				else
-				{
-					cb.SelectedIndex = idx;
-				}
-				if (dgvCmb.Items.IndexOf(strTag) < 0)
-				{
-					dgvCmb.Items.Add(strTag);
-				}
-				if (!this.lstGenres.Contains(strTag))
-				{
-					this.lstGenres.Add(strTag);
-				}
-				dgvCmb.Value = strTag;
-
-				// The value is set both before and after EndEdit, so the cell holds the typed text
-				// after the commit.
-				dgMetadata.CurrentCell.Value = strTag;
-				dgMetadata.EndEdit();
-				dgMetadata.CurrentCell.Value = strTag;
+				cb.Items.Add(strTag);
+				cb.SelectedIndex = cb.Items.Count - 1;
 			}
-			finally
-			{ 
+			else
+			{
+				cb.SelectedIndex = idx;
 			}
+			if (dgvCmb.Items.IndexOf(strTag) < 0)
+			{
+				dgvCmb.Items.Add(strTag);
+			}
+			if (!this.lstGenres.Contains(strTag))
+			{
+				this.lstGenres.Add(strTag);
+			}
+			dgvCmb.Value = strTag;
+
+			// The value is set both before and after EndEdit, so the cell holds the typed text
+			// after the commit.
+			dgMetadata.CurrentCell.Value = strTag;
+			dgMetadata.EndEdit();
+			dgMetadata.CurrentCell.Value = strTag;
 		}
 
 		/// <summary>
@@ -509,39 +503,33 @@ namespace MP3JoinerExpert
 			// Ignores Validated events that were not preceded by EditingControlShowing for a tag
 			// name cell. The flag is cleared at once so the body runs once.
 			if (!this.InEditingControlShowed) return;
-			try
-			{
-				this.InEditingControlShowed = false;
-				ComboBox cb = (ComboBox)sender;
-				cb.Validated -= new EventHandler(this.cmb_Validated_TagName);
-				DataGridViewComboBoxCell dgvCmb = (DataGridViewComboBoxCell)dgMetadata.CurrentCell;
-				string strTag = cb.Text;
+			this.InEditingControlShowed = false;
+			ComboBox cb = (ComboBox)sender;
+			cb.Validated -= new EventHandler(this.cmb_Validated_TagName);
+			DataGridViewComboBoxCell dgvCmb = (DataGridViewComboBoxCell)dgMetadata.CurrentCell;
+			string strTag = cb.Text;
 
-				int idx = cb.Items.IndexOf(strTag);
-				if (idx < 0)
-				{
-					cb.Items.Add(strTag);
-					cb.SelectedIndex = cb.Items.Count - 1;
-				}
-				else
-				{
-					cb.SelectedIndex = idx;
-				}
-				if (dgvCmb.Items.IndexOf(strTag) < 0)
-				{
-					dgvCmb.Items.Add(strTag);
-				}
-				if (!this.lstTagNames.Contains(strTag))
-				{
-					this.lstTagNames.Add(strTag);
-				}
-				dgMetadata.CurrentCell.Value = strTag;
-				dgMetadata.EndEdit();
-				dgMetadata.CurrentCell.Value = strTag;
+			int idx = cb.Items.IndexOf(strTag);
+			if (idx < 0)
+			{
+				cb.Items.Add(strTag);
+				cb.SelectedIndex = cb.Items.Count - 1;
 			}
-			finally
-			{ 
+			else
+			{
+				cb.SelectedIndex = idx;
 			}
+			if (dgvCmb.Items.IndexOf(strTag) < 0)
+			{
+				dgvCmb.Items.Add(strTag);
+			}
+			if (!this.lstTagNames.Contains(strTag))
+			{
+				this.lstTagNames.Add(strTag);
+			}
+			dgMetadata.CurrentCell.Value = strTag;
+			dgMetadata.EndEdit();
+			dgMetadata.CurrentCell.Value = strTag;
 		}
 
 		private void fillcmb()
